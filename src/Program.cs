@@ -1,0 +1,2 @@
+using (var game = new Puzzle15.Puzzle15())
+    game.Run();

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Puzzle15;
+using Xunit;
+
+// Drives the real game in its window: taps with the mouse through xdotool and reads what each
+// frame drew, one step every few frames.
+sealed class Player : DrawableGameComponent
+{
+    public static readonly Color Home = new Color(46, 94, 140), Play = new Color(60, 122, 74), YouWon = new Color(194, 59, 59);
+
+    public readonly Color[] Pixels = new Color[480 * 800];
+    readonly Queue<Action> steps = new Queue<Action>();
+    public int Frames { get; private set; }
+
+    public Player(Game game) : base(game)
+    {
+        game.Components.Add(this);
+        // A tap that closes the game is let go here, or the next game would start under a pressed button.
+        game.Exiting += delegate { Xdotool("mouseup 1"); };
+    }
+
+    public int StepsLeft { get { return steps.Count; } }
+
+    public Player Then(Action step) { steps.Enqueue(step); return this; }
+
+    public Player Tap(Func<Point> at)
+    {
+        return Then(() =>
+        {
+            Point point = at() + Game.Window.ClientBounds.Location;
+            Xdotool($"mousemove {point.X} {point.Y} mousedown 1");
+        }).Then(() => Xdotool("mouseup 1"));
+    }
+
+    public Player Tap(int x, int y) { return Tap(() => new Point(x, y)); }
+
+    public Color At(int x, int y) { return Pixels[y * 480 + x]; }
+
+    // The middle of cell k, row-major.
+    public static Point Cell(int k) { return new Point(67 + 115 * (k % 4), 67 + 115 * (k / 4)); }
+
+    // The value of the tile drawn in cell k: tileN is a grey of level 16 * N.
+    public int Tile(int k) { return At(Cell(k).X, Cell(k).Y).R / 16; }
+
+    public int[] Board() { return Enumerable.Range(0, 16).Select(Tile).ToArray(); }
+
+    public override void Draw(GameTime gameTime)
+    {
+        GraphicsDevice.GetBackBufferData(Pixels);
+        if (++Frames % 4 == 0)
+        {
+            if (steps.Count == 0)
+            {
+                throw new TimeoutException("the game is still running after the last step");
+            }
+            steps.Dequeue()();
+        }
+    }
+
+    static void Xdotool(string arguments)
+    {
+        Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }).WaitForExit();
+    }
+}
+
+// A game is never disposed here: once SDL has shut down with the first one, Mesa's GLX crashes the
+// process when the next one opens its window, so each test leaves its game behind.
+public class GameTests
+{
+    [Fact]
+    public void TheGameLoadsItsTexturesAndDrawsItsFirstFrame()
+    {
+        var game = new Puzzle15.Puzzle15();
+        var player = new Player(game);
+        // LoadContent throws unless all 21 textures load; the window is not shown yet, so its
+        // pixels are read in the tests that run the game.
+        game.RunOneFrame();
+
+        Assert.Equal(1, player.Frames);
+    }
+}
