@@ -154,6 +154,13 @@ namespace Puzzle15
 
             TouchCollection touchCollection = TouchPanel.GetState();
 
+            // Where no touch panel feeds the game, the left mouse button stands in for a finger.
+            MouseState mouseState = Mouse.GetState();
+            if (touchCollection.Count == 0 && mouseState.LeftButton == ButtonState.Pressed)
+            {
+                touchCollection = new TouchCollection(new TouchLocation[] { new TouchLocation(0, TouchLocationState.Pressed, new Vector2(mouseState.X, mouseState.Y)) });
+            }
+
             // The touching flag makes one press trigger one action. It stays true until every
             // finger is lifted, so holding a finger down never repeats a slide or a button press
             // on later frames.

@@ -82,4 +82,38 @@ public class GameTests
 
         Assert.Equal(1, player.Frames);
     }
+
+    [Fact]
+    public void ItOpensOnTheHomeScreenAndTapsStartSlideResetGoBackAndExit()
+    {
+        var game = new Puzzle15.Puzzle15();
+        var player = new Player(game);
+        int[] board = null;
+        int gap = 0, far = 0, near = 0;
+        player.Then(() => Assert.Equal(Player.Home, player.At(240, 400)));
+        player.Tap(150, 250).Then(() =>
+        {
+            Assert.Equal(Player.Play, player.At(240, 700));
+            board = player.Board();
+            Assert.Equal(Enumerable.Range(0, 16), board.OrderBy(v => v));
+            gap = Array.IndexOf(board, 0);
+            // Two cells away in the gap's row, and next to it in its column.
+            far = gap / 4 * 4 + (gap + 2) % 4;
+            near = gap < 4 ? gap + 4 : gap - 4;
+        });
+        player.Tap(() => Player.Cell(far)).Then(() => Assert.Equal(board, player.Board()));
+        player.Tap(() => Player.Cell(near)).Then(() =>
+        {
+            Assert.Equal(0, player.Tile(near));
+            Assert.Equal(board[near], player.Tile(gap));
+            board = player.Board();
+        });
+        player.Tap(240, 560).Then(() => Assert.NotEqual(board, player.Board()));
+        player.Tap(240, 680).Then(() => Assert.Equal(Player.Home, player.At(240, 400)));
+        player.Tap(280, 520);
+
+        game.Run();
+        // Closed on the Exit press, before the step that lets it go.
+        Assert.Equal(1, player.StepsLeft);
+    }
 }
