@@ -298,7 +298,7 @@ namespace Puzzle15
                     gameWon = false;
                 }
 
-                // Once the game is won the tiles stop reacting until reset is pressed.
+                // Once the game is won the tiles stop reacting until reset or start is pressed.
                 if (!gameWon)
                 {
                     for (int i = 0; i < rowsCount; i++)
@@ -363,6 +363,7 @@ namespace Puzzle15
                 // Each start reshuffles the current board, so returning to play never resumes an
                 // old layout.
                 grid.Reset();
+                gameWon = false;
 
                 currentScreen = SCREEN.Play;
                 return;
@@ -495,6 +496,9 @@ namespace Puzzle15
                 }
             }
 
+            // The gap's pixel corner follows it to its new cell, as Initialize sets it.
+            emptyTileLocation.X = BorderSize + 115 * emptyTileJ;
+            emptyTileLocation.Y = BorderSize + 115 * emptyTileI;
         }
 
         public int GetTileIndex(int i, int j)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Puzzle15;
 using Xunit;
@@ -115,5 +116,34 @@ public class GameTests
         game.Run();
         // Closed on the Exit press, before the step that lets it go.
         Assert.Equal(1, player.StepsLeft);
+    }
+
+    [Fact]
+    public void ASolvedBoardShowsTheWinPictureAndFreezesUntilResetOrStart()
+    {
+        var game = new Puzzle15.Puzzle15();
+        var player = new Player(game);
+        var grid = (Grid)typeof(Puzzle15.Puzzle15).GetField("grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        // One tap from solved: 15 sits in the bottom-right cell, the gap left of it.
+        Action oneMoveFromSolved = () =>
+        {
+            grid.Initialize();
+            grid.MoveTileIndexToEmptySpace(3, 2);
+            grid.SetEmptyTileLocation(new Vector2(240, 355));
+        };
+
+        player.Tap(150, 250).Then(oneMoveFromSolved);
+        player.Tap(() => Player.Cell(15)).Then(() => Assert.Equal(Player.YouWon, player.At(240, 240)));
+        player.Tap(() => Player.Cell(14)).Then(() =>
+        {
+            Assert.Equal(0, grid.GetTileIndex(3, 3));
+            Assert.Equal(Player.YouWon, player.At(240, 240));
+        });
+        player.Tap(240, 680).Tap(150, 250).Then(() => Assert.NotEqual(Player.YouWon, player.At(240, 240)));
+        player.Then(oneMoveFromSolved).Tap(() => Player.Cell(15)).Then(() => Assert.Equal(Player.YouWon, player.At(240, 240)));
+        player.Tap(240, 560).Then(() => Assert.NotEqual(Player.YouWon, player.At(240, 240))).Then(game.Exit);
+
+        game.Run();
+        Assert.Equal(0, player.StepsLeft);
     }
 }

@@ -51,7 +51,7 @@ public class GridTests
     }
 
     [Fact]
-    public void ResetLeavesASolvableShuffle()
+    public void ResetLeavesASolvableShuffleWithTheGapCornerOnItsCell()
     {
         var grid = new Grid(4);
         grid.Initialize();
@@ -69,5 +69,7 @@ public class GridTests
         int gap = System.Array.IndexOf(values, 0);
         // On a board four wide, the gap's row from the top and the inversions have odd parity together.
         Assert.Equal(1, (inversions + gap / 4) % 2);
+
+        Assert.Equal(new Microsoft.Xna.Framework.Vector2(10 + 115 * (gap % 4), 10 + 115 * (gap / 4)), grid.EmptyTileLocation);
     }
 }
