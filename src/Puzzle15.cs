@@ -247,7 +247,7 @@ namespace Puzzle15
 
         private void DrawGridItems()
         {
-            Rectangle sourceRectangle = Rectangle.Empty;
+            Rectangle tileRectangle = Rectangle.Empty;
             int rowsCount = grid.Size;
             int columnsCount = grid.Size;
 
@@ -259,7 +259,7 @@ namespace Puzzle15
                     // times the tile size. With a 10 px border and 115 px tiles, cell (1, 2)
                     // starts at x = 240 and y = 125. All tiles are assumed to be the size of
                     // itemTextures[1].
-                    sourceRectangle = new Rectangle(
+                    tileRectangle = new Rectangle(
                         grid.BorderSize + j * itemTextures[1].Width, 
                         grid.BorderSize + i * itemTextures[1].Height,
                         itemTextures[1].Width,
@@ -267,7 +267,7 @@ namespace Puzzle15
 
                    
                     // Each cell value picks its texture, so value 0 draws tile0 for the gap.
-                    spriteBatch.Draw(itemTextures[grid.GetTileIndex(i, j)], sourceRectangle, Color.White);
+                    spriteBatch.Draw(itemTextures[grid.GetTileIndex(i, j)], tileRectangle, Color.White);
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace Puzzle15
             float touchX = touch.Position.X;
             float touchY = touch.Position.Y;
 
-            Rectangle sourceRectangle = Rectangle.Empty;
+            Rectangle tileRectangle = Rectangle.Empty;
             int rowsCount = grid.Size; ;
             int columnsCount = grid.Size;
             int index = 0;
@@ -305,16 +305,16 @@ namespace Puzzle15
                     {
                         for (int j = 0; j < columnsCount; j++)
                         {
-                            sourceRectangle = new Rectangle(
+                            tileRectangle = new Rectangle(
                                 grid.BorderSize + j * itemTextures[1].Width,
                                 grid.BorderSize + i * itemTextures[1].Height,
                                 itemTextures[1].Width,
                                 itemTextures[1].Height);
 
 
-                            if (sourceRectangle.Contains((int)touchX, (int)touchY))
+                            if (tileRectangle.Contains((int)touchX, (int)touchY))
                             {
-                                Rectangle r = new Rectangle(Convert.ToInt32(grid.EmptyTileLocation.X), 
+                                Rectangle emptyTileRectangle = new Rectangle(Convert.ToInt32(grid.EmptyTileLocation.X), 
                                                             Convert.ToInt32(grid.EmptyTileLocation.Y),
                                                             itemTextures[1].Width,
                                                             itemTextures[1].Height);
@@ -323,14 +323,14 @@ namespace Puzzle15
                             
                                 // A touch that lands on the gap's own rectangle never moves
                                 // anything.
-                                if (!r.Contains((int)touchX, (int)touchY))
+                                if (!emptyTileRectangle.Contains((int)touchX, (int)touchY))
                                 {
                                     if (grid.IsMovePossible(i, j))
                                     {
                                         grid.MoveTileIndexToEmptySpace(i, j);
                                         // The tapped tile's old spot is now the gap, so its pixel
                                         // corner is stored for the next touch test.
-                                        grid.SetEmptyTileLocation(new Vector2(sourceRectangle.Location.X, sourceRectangle.Location.Y));
+                                        grid.SetEmptyTileLocation(new Vector2(tileRectangle.Location.X, tileRectangle.Location.Y));
                                     }
 
                                    
@@ -459,14 +459,14 @@ namespace Puzzle15
             // solved. Attempts that would leave the grid are skipped, so fewer than 1000 tiles
             // actually move.
             Random r = new Random((int)DateTime.Now.Ticks);
-            int n;
+            int direction;
 
             for (int i = 0; i < 1000; i++)
             {
                
-                n=r.Next(4);
+                direction=r.Next(4);
 
-                switch(n)
+                switch(direction)
                 {
                     case 0 : if(IsMovePossible(emptyTileI-1,emptyTileJ))
                     {
@@ -571,12 +571,12 @@ namespace Puzzle15
         /// </summary>
         public bool IsWon()
         {
-            bool yes = true;
+            bool won = true;
             int val=1;
 
             if ((emptyTileI != _size - 1) && (emptyTileJ != _size - 1))
             {
-                yes = false;
+                won = false;
                
             }
             else
@@ -592,7 +592,7 @@ namespace Puzzle15
 
                     if (valuesGrid[i, j] != val)
                     {
-                        yes = false;
+                        won = false;
                         break;
                     }
                     val++;
@@ -600,7 +600,7 @@ namespace Puzzle15
                 }
             }
         }
- 	        return yes;
+ 	        return won;
         }
     }
 }
