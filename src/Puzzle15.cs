@@ -278,10 +278,8 @@ namespace Puzzle15
             float touchY = touch.Position.Y;
 
             Rectangle tileRectangle = Rectangle.Empty;
-            int rowsCount = grid.Size; ;
+            int rowsCount = grid.Size;
             int columnsCount = grid.Size;
-            int index = 0;
-         
 
           
         
@@ -337,8 +335,6 @@ namespace Puzzle15
                                 }
                             }
 
-
-                            index++;
                         }
 
 
